@@ -49,12 +49,14 @@ namespace KBiVliscBD
         /// <summary>
         /// Rebuilds the channel and logs in again with the saved payload. The order matters because
         /// the contract requires a session and a new channel starts without one. A login result of
-        /// 1 counts as failure and is raised with the server's error text.
+        /// 1, or 0 for a communication or timeout failure, counts as failure and is raised with the
+        /// error text.
         /// </summary>
         private void InicializaServer()
         {
             Set_Appserver(g_valueA, g_valueB);
-            if (ProgramLogin(this.g_data_in, out g_data_out, out g_Txterror) == 1)
+            int ret_val = ProgramLogin(this.g_data_in, out g_data_out, out g_Txterror);
+            if (ret_val == 1 || ret_val == 0)
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
         }
 
@@ -327,13 +329,14 @@ namespace KBiVliscBD
 
         /// <summary>
         /// Builds a new channel each time it is called and stores both values so later reconnects
-        /// use the same endpoint settings. Any earlier channel is replaced without being closed
-        /// here.
+        /// use the same endpoint settings. Any earlier channel is aborted before it is replaced.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (this.com != null)
+                ((System.ServiceModel.IClientChannel)(object)this.com).Abort();
             this.com = new KactusDiscovery.ServiceWrapper<IKBiVliscWCF>(valueA, valueB).Channel;
         }
 
@@ -344,7 +347,7 @@ namespace KBiVliscBD
 
         /// <summary>
         /// Logs in on the current channel. It returns the service result, and InicializaServer
-        /// treats 1 as failure.
+        /// treats 1 and 0 as failure.
         /// </summary>
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
         {
@@ -610,7 +613,7 @@ namespace KBiVliscBD
 
         /// <summary>
         /// A faulted channel is aborted because Close on a faulted WCF channel throws. Any other
-        /// state is closed normally. The proxy is cast to IClientChannel because the interface type
+        /// state is closed normally, and aborted if Close fails on communication or timeout. The proxy is cast to IClientChannel because the interface type
         /// does not expose these members.
         /// </summary>
         public void Dispose()
@@ -624,7 +627,18 @@ namespace KBiVliscBD
 
                 else
 
-                    ((System.ServiceModel.IClientChannel)(object)this.com).Close();
+                    try
+                    {
+                        ((System.ServiceModel.IClientChannel)(object)this.com).Close();
+                    }
+                    catch (System.ServiceModel.CommunicationException)
+                    {
+                        ((System.ServiceModel.IClientChannel)(object)this.com).Abort();
+                    }
+                    catch (TimeoutException)
+                    {
+                        ((System.ServiceModel.IClientChannel)(object)this.com).Abort();
+                    }
             }
         }
         #endregion
