@@ -613,8 +613,8 @@ namespace KBiVliscBD
 
         /// <summary>
         /// A faulted channel is aborted because Close on a faulted WCF channel throws. Any other
-        /// state is closed normally, and aborted if Close fails on communication or timeout. The proxy is cast to IClientChannel because the interface type
-        /// does not expose these members.
+        /// state is closed normally, and aborted if Close fails on communication or timeout. The
+        /// proxy is cast to IClientChannel because the interface type does not expose these members.
         /// </summary>
         public void Dispose()
         {
