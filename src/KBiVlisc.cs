@@ -336,7 +336,7 @@ namespace KBiVliscBD
             g_valueA = valueA;
             g_valueB = valueB;
             if (this.com != null)
-                ((System.ServiceModel.IClientChannel)(object)this.com).Abort();
+                ((System.ServiceModel.IClientChannel)this.com).Abort();
             this.com = new KactusDiscovery.ServiceWrapper<IKBiVliscWCF>(valueA, valueB).Channel;
         }
 
@@ -620,24 +620,24 @@ namespace KBiVliscBD
         {
             if (this.com != null)
             {
-                if (((System.ServiceModel.IClientChannel)(object)this.com).State == System.ServiceModel.CommunicationState.Faulted)
+                if (((System.ServiceModel.IClientChannel)this.com).State == System.ServiceModel.CommunicationState.Faulted)
                 {
-                    ((System.ServiceModel.IClientChannel)(object)this.com).Abort();
+                    ((System.ServiceModel.IClientChannel)this.com).Abort();
                 }
 
                 else
 
                     try
                     {
-                        ((System.ServiceModel.IClientChannel)(object)this.com).Close();
+                        ((System.ServiceModel.IClientChannel)this.com).Close();
                     }
                     catch (System.ServiceModel.CommunicationException)
                     {
-                        ((System.ServiceModel.IClientChannel)(object)this.com).Abort();
+                        ((System.ServiceModel.IClientChannel)this.com).Abort();
                     }
                     catch (TimeoutException)
                     {
-                        ((System.ServiceModel.IClientChannel)(object)this.com).Abort();
+                        ((System.ServiceModel.IClientChannel)this.com).Abort();
                     }
             }
         }
