@@ -487,8 +487,7 @@ namespace KBiVliscBD
         {
             try
             {
-                object[] arr = (object[])pArrPrograma;
-                this.com.BuscarPathProgramaArreglo(arr, pStParams, pStTipUsua, pStCodUsua, out object[] v_pDataOUT);
+                this.com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out object[] v_pDataOUT);
                 pDataOUT = v_pDataOUT;
             }
             catch (FaultException ex)
@@ -516,10 +515,7 @@ namespace KBiVliscBD
         {
             try
             {
-                object[] ArrPDataIN = (object[])pDataIN;
-
-                int iRetorno = this.com.GenerarRMT(ArrPDataIN);
-                return iRetorno;
+                return this.com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -547,8 +543,7 @@ namespace KBiVliscBD
         {
             try
             {
-                object[] arr = (object[])pDataIN;
-                this.com.AsignaEmpresa(arr);
+                this.com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -578,8 +573,7 @@ namespace KBiVliscBD
         {
             try
             {
-                object[] intArregloAux = (object[])pDataIN;
-                int intValor = this.com.EjecutarSQL(intArregloAux, out object[] pDataOUT1, out pStError);
+                int intValor = this.com.EjecutarSQL((object[])pDataIN, out object[] pDataOUT1, out pStError);
                 pDataOUT = pDataOUT1;
                 return intValor;
             }
@@ -590,16 +584,14 @@ namespace KBiVliscBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                object[] arr = (object[])pDataIN;
-                int intValor = this.com.EjecutarSQL(arr, out object[] pDataOUT1, out pStError);
+                int intValor = this.com.EjecutarSQL((object[])pDataIN, out object[] pDataOUT1, out pStError);
                 pDataOUT = pDataOUT1;
                 return intValor;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                object[] arr = (object[])pDataIN;
-                int intValor = this.com.EjecutarSQL(arr, out object[] pDataOUT1, out pStError);
+                int intValor = this.com.EjecutarSQL((object[])pDataIN, out object[] pDataOUT1, out pStError);
                 pDataOUT = pDataOUT1;
                 return intValor;
             }
