@@ -68,16 +68,16 @@ namespace KBiVliscBD
         /// </summary>
         public Object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
-            object impl;
+            object resultado;
             try
             {
-                impl = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                resultado = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 // A null result is returned as DBNull so the COM caller receives a null variant
                 // rather than an empty reference.
-                if (impl is null)
+                if (resultado is null)
                     return System.DBNull.Value;
 
-                return impl;
+                return resultado;
             }
             catch (FaultException ex)
             {
@@ -88,18 +88,18 @@ namespace KBiVliscBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                impl = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (impl is null)
+                resultado = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (resultado is null)
                     return System.DBNull.Value;
-                return impl;
+                return resultado;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                impl = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (impl is null)
+                resultado = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (resultado is null)
                     return System.DBNull.Value;
-                return impl;
+                return resultado;
             }
             catch (Exception exs)
             {
